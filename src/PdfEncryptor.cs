@@ -1,0 +1,123 @@
+using System;
+using System.IO;
+using System.Windows.Forms;
+using iTextSharp.text.pdf;
+using iTextSharp.text;
+
+internal class PdfEncryptor
+{
+    public void Encrypt(string userPassword, string ownerPassword, string inputPath, string outputPath)
+    {
+        if (userPassword.Length <= 0 && ownerPassword.Length <= 0)
+        {
+            MessageBox.Show("Please input password.", "Warn", MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
+            return;
+        }
+        PDFtoTxt.Helper.PdfPermissions pdfPermissions = this.GetPermissions();
+        this.EncryptFile(userPassword, ownerPassword, inputPath, outputPath, (int)pdfPermissions);
+    }
+
+    private PDFtoTxt.Helper.PdfPermissions GetPermissions()
+    {
+        PDFtoTxt.Helper.PdfPermissions result = PDFtoTxt.Helper.PdfPermissions.All;
+        if (AppSettings.ShowTips)
+        {
+            result |= PDFtoTxt.Helper.PdfPermissions.AllowDegradedPrinting;
+        }
+        if (AppSettings.EnableLogging)
+        {
+            result |= PDFtoTxt.Helper.PdfPermissions.AllowPrinting;
+        }
+        if (AppSettings.ConfirmExit)
+        {
+            result |= PDFtoTxt.Helper.PdfPermissions.AllowCopy;
+        }
+        if (AppSettings.PlaySound)
+        {
+            result |= PDFtoTxt.Helper.PdfPermissions.AllowScreenReaders;
+        }
+        if (AppSettings.RememberFolder)
+        {
+            result |= PDFtoTxt.Helper.PdfPermissions.AllowAssembly;
+        }
+        if (AppSettings.StartMinimized)
+        {
+            result |= PDFtoTxt.Helper.PdfPermissions.AllowModifyContents;
+        }
+        if (AppSettings.AllowCancel)
+        {
+            result |= PDFtoTxt.Helper.PdfPermissions.AllowModifyAnnotations;
+        }
+        if (AppSettings.ShowPreview)
+        {
+            result |= PDFtoTxt.Helper.PdfPermissions.AllowFillIn;
+        }
+        return result;
+    }
+
+    private bool EncryptFile(string userPassword, string ownerPassword, string inputPath, string outputPath, int permissions)
+    {
+        string user = null;
+        string owner = null;
+        if (this.isEnabled)
+        {
+            string tempFileName = Path.GetTempFileName();
+            try
+            {
+                this.reader = new PdfReader(inputPath);
+            }
+            catch
+            {
+                MessageBox.Show("Failed. This PDF has been locked");
+                return false;
+            }
+            this.document = new global::iTextSharp.text.Document(this.reader.GetPageSize(1));
+            this.fileStream = new FileStream(tempFileName, FileMode.OpenOrCreate);
+            this.pdfCopy = new PdfCopy(this.document, this.fileStream);
+            this.pdfCopy.Open();
+            if (userPassword.Length == 0)
+            {
+                user = null;
+            }
+            else
+            {
+                user = userPassword;
+            }
+            if (ownerPassword.Length == 0)
+            {
+                owner = userPassword;
+                this.pdfCopy.SetEncryption(true, user, owner, 0);
+            }
+            else
+            {
+                owner = ownerPassword;
+                this.pdfCopy.SetEncryption(true, user, owner, permissions);
+            }
+            try
+            {
+                this.document.Open();
+                this.pdfCopy.AddDocument(this.reader);
+                this.document.Close();
+                this.pdfCopy.Close();
+                this.fileStream.Close();
+                this.reader.Close();
+                File.Copy(tempFileName, outputPath, true);
+            }
+            catch (Exception ex)
+            {
+                MessageBox.Show(ex.Message, "Error", MessageBoxButtons.OK, MessageBoxIcon.Hand);
+            }
+        }
+        return true;
+    }
+
+    private PdfReader reader;
+
+    private PdfCopy pdfCopy;
+
+    private global::iTextSharp.text.Document document;
+
+    private FileStream fileStream;
+
+    private bool isEnabled = true;
+}
