@@ -97,7 +97,7 @@ internal class ImageCombiner : BaseConverter
 
     protected override void ConvertFile(ConversionJob job)
     {
-        string path = job.Label + "\\CombinedImages-output.pdf";
+        string path = Path.Combine(job.Label, "CombinedImages-output.pdf");
         global::iTextSharp.text.Document document = new global::iTextSharp.text.Document();
         document.SetMargins(this.GetMargin(), this.GetMargin(), this.GetMargin(), this.GetMargin());
         using (FileStream fileStream = new FileStream(path, FileMode.Create, FileAccess.Write, FileShare.None))
@@ -124,7 +124,7 @@ internal class ImageCombiner : BaseConverter
                             throw new ArgumentOutOfRangeException();
                     }
                     document.NewPage();
-                    instance.ScaleToFit(new global::iTextSharp.text.Rectangle(0f, 0f, document.PageSize.Width - (document.RightMargin + document.LeftMargin + 1f), document.PageSize.Height - (document.BottomMargin + document.TopMargin + 1f)));
+                    instance.ScaleToFit(document.PageSize.Width - (document.RightMargin + document.LeftMargin + 1f), document.PageSize.Height - (document.BottomMargin + document.TopMargin + 1f));
                     instance.Alignment = 1;
                     PdfPTable pdfPTable = new PdfPTable(1)
                     {

@@ -96,7 +96,10 @@ internal class PdfEncryptor
             try
             {
                 this.document.Open();
-                this.pdfCopy.AddDocument(this.reader);
+                for (int page = 1; page <= this.reader.NumberOfPages; page++)
+                {
+                    this.pdfCopy.AddPage(this.pdfCopy.GetImportedPage(this.reader, page));
+                }
                 this.document.Close();
                 this.pdfCopy.Close();
                 this.fileStream.Close();

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
+using System.util;
 using iTextSharp.text.pdf;
 
 internal class PdfUtilities
@@ -36,7 +37,7 @@ internal class PdfUtilities
         {
             using (PdfStamper pdfStamper = new PdfStamper(pdfReader, fileStream))
             {
-                Dictionary<string, string> infoDictionary = pdfReader.Info;
+                INullValueDictionary<string, string> infoDictionary = pdfReader.Info;
                 infoDictionary.Remove("Title");
                 infoDictionary.Add("Title", AppSettings.WatermarkText);
                 infoDictionary.Remove("Subject");

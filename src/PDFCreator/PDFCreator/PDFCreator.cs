@@ -5,6 +5,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using System.Runtime.InteropServices;
 using System.Text;
 using System.Threading;
 using System.Windows.Forms;
@@ -131,7 +132,7 @@ internal class ImagePdfConverter : BaseConverter
                         throw new ArgumentOutOfRangeException();
                 }
                 document.NewPage();
-                image.ScaleToFit(new Rectangle(0f, 0f, document.PageSize.Width - (document.RightMargin + document.LeftMargin + 1f), document.PageSize.Height - (document.BottomMargin + document.TopMargin + 1f)));
+                image.ScaleToFit(document.PageSize.Width - (document.RightMargin + document.LeftMargin + 1f), document.PageSize.Height - (document.BottomMargin + document.TopMargin + 1f));
                 image.Alignment = Element.ALIGN_CENTER;
                 PdfPTable table = new PdfPTable(1) { WidthPercentage = 100f };
                 PdfPCell cell = new PdfPCell
@@ -169,6 +170,20 @@ internal class MagickImageToPdfConverter : BaseConverter
     {
         ApplyOrientationSetting();
     }
+
+    // Under Mono on Linux the native Magick library carries its own glib, cairo and fontconfig, whose names clash with
+    // those that libgdiplus has loaded for Windows Forms: loaded first with deep binding (RTLD_NOW | RTLD_DEEPBIND), it keeps to its own.
+    static MagickImageToPdfConverter()
+    {
+        if (Environment.OSVersion.Platform == PlatformID.Unix)
+        {
+            string architecture = RuntimeInformation.ProcessArchitecture == Architecture.Arm64 ? "arm64" : "x64";
+            dlopen(Path.Combine(Path.GetDirectoryName(typeof(ImageMagick.MagickImage).Assembly.Location), "libMagick.Native-Q8-" + architecture + ".dll.so"), 2 | 8);
+        }
+    }
+
+    [DllImport("libdl.so.2")]
+    private static extern IntPtr dlopen(string fileName, int flags);
 
     public float GetMargin()
     {
@@ -244,7 +259,7 @@ internal class MagickImageToPdfConverter : BaseConverter
                         throw new ArgumentOutOfRangeException();
                 }
                 document.NewPage();
-                image.ScaleToFit(new Rectangle(0f, 0f, document.PageSize.Width - (document.RightMargin + document.LeftMargin + 1f), document.PageSize.Height - (document.BottomMargin + document.TopMargin + 1f)));
+                image.ScaleToFit(document.PageSize.Width - (document.RightMargin + document.LeftMargin + 1f), document.PageSize.Height - (document.BottomMargin + document.TopMargin + 1f));
                 image.Alignment = Element.ALIGN_CENTER;
                 PdfPTable table = new PdfPTable(1) { WidthPercentage = 100f };
                 PdfPCell cell = new PdfPCell
@@ -932,7 +947,10 @@ internal class AppUtilities
             copy.CloseStream = true;
             copy.Open();
             document.Open();
-            copy.AddDocument(reader);
+            for (int page = 1; page <= reader.NumberOfPages; page++)
+            {
+                copy.AddPage(copy.GetImportedPage(reader, page));
+            }
             job.SetPageCount(reader.NumberOfPages);
             copied = true;
         }
@@ -956,7 +974,7 @@ internal class AppUtilities
                 }
                 if (document != null)
                 {
-                    document.CloseDocument();
+                    document.Close();
                     document.Dispose();
                     document = null;
                 }

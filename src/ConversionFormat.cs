@@ -1,0 +1,20 @@
+internal enum ConversionFormat
+{
+    ImageToPdf,
+    CombineImages,
+    WordToPdf,
+    ExcelToPdf,
+    PowerPointToPdf,
+    WordConversion,
+    MagickImageToPdf,
+    CadToPdf,
+    RemoveSecurity,
+    Pdf,
+    Text,
+    Excel,
+    WordText,
+    Word,
+    Epub,
+    Html,
+    Xml
+}

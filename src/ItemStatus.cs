@@ -1,0 +1,5 @@
+internal enum ItemStatus
+{
+    Pending,
+    Completed
+}

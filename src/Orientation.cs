@@ -1,0 +1,9 @@
+namespace PDFtoTxt
+{
+    internal enum Orientation
+    {
+        Auto,
+        Portrait,
+        Landscape
+    }
+}
