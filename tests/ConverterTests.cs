@@ -36,7 +36,7 @@ public class ConverterTests : IDisposable
     [Fact]
     public void ImageToPdfFitsAWideImageOnALandscapePage()
     {
-        ConversionJob job = Job(MakeImage("wide.png", 400, 200, ImageFormat.Png), "wide.pdf");
+        ConversionJob job = Job(MakeImage(folder, "wide.png", 400, 200, ImageFormat.Png), "wide.pdf");
         Run(ConversionFormat.ImageToPdf, job);
         using (PdfReader reader = new PdfReader(job.OutputPath))
         {
@@ -49,8 +49,8 @@ public class ConverterTests : IDisposable
     [Fact]
     public void CombineImagesWritesOnePageAnImageIntoTheOutputFolder()
     {
-        string first = MakeImage("first.png", 100, 300, ImageFormat.Png);
-        AppSettings.SetFileList(new List<string> { first, MakeImage("second.jpg", 300, 100, ImageFormat.Jpeg) });
+        string first = MakeImage(folder, "first.png", 100, 300, ImageFormat.Png);
+        AppSettings.SetFileList(new List<string> { first, MakeImage(folder, "second.jpg", 300, 100, ImageFormat.Jpeg) });
         ConversionJob job = Job(first, "unused.pdf");
         Run(ConversionFormat.CombineImages, job);
         using (PdfReader reader = new PdfReader(Path.Combine(job.Label, "CombinedImages-output.pdf")))
@@ -100,7 +100,7 @@ public class ConverterTests : IDisposable
     [Fact]
     public void MagickRouteWritesTheImageAndAPdfBesideIt()
     {
-        ConversionJob job = Job(MakeImage("picture.bmp", 300, 100, ImageFormat.Bmp), "picture.png");
+        ConversionJob job = Job(MakeImage(folder, "picture.bmp", 300, 100, ImageFormat.Bmp), "picture.png");
         Run(ConversionFormat.MagickImageToPdf, job);
         Assert.True(File.Exists(job.OutputPath));
         using (PdfReader reader = new PdfReader(Path.ChangeExtension(job.OutputPath, "pdf")))
@@ -222,7 +222,7 @@ public class ConverterTests : IDisposable
         }
     }
 
-    internal string MakeImage(string name, int width, int height, ImageFormat format)
+    internal static string MakeImage(string folder, string name, int width, int height, ImageFormat format)
     {
         string path = Path.Combine(folder, name);
         using (Bitmap bitmap = new Bitmap(width, height))
