@@ -51,7 +51,7 @@ internal abstract class BaseConverter : IDisposable
     {
         this.batch.OwnerWindow.PrepareConversion();
         Task task = new Task(new Action(this.StartConversion));
-        task.ContinueWith(new Action<Task>(this.OnConversionFinished), TaskContinuationOptions.OnlyOnRanToCompletion);
+        task.ContinueWith(new Action<Task>(this.OnConversionFinished), TaskContinuationOptions.None);
         task.Start();
     }
 

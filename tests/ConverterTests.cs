@@ -44,6 +44,11 @@ public class ConverterTests : IDisposable
             Assert.Equal(842f, reader.GetPageSizeWithRotation(1).Width, 0);
             Assert.Equal(595f, reader.GetPageSizeWithRotation(1).Height, 0);
         }
+
+        // A file that is no image makes the worker throw; the batch still ends and the window is handed back.
+        string notes = Path.Combine(folder, "notes.png");
+        File.WriteAllText(notes, "not an image");
+        Run(ConversionFormat.ImageToPdf, Job(notes, "notes.pdf"));
     }
 
     [Fact]

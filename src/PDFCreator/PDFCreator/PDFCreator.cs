@@ -491,13 +491,13 @@ internal class ConversionSettings
         UseParallelProcessing = AppSettings.UseParallelProcessing;
         FilterName = AppSettings.OutputPattern;
         AddBookmarks = AppSettings.KeepOriginalFiles;
-        PreferTextMode = AppSettings.ShowCompletionMessage;
+        PreferTextMode = AppSettings.PreferTextMode;
         AutoOpenOutput = AppSettings.AutoOpenOutput;
-        IncludeImages = AppSettings.PreferTextMode;
-        EnableEncryption = AppSettings.IncludeImages;
-        SplitByBookmark = AppSettings.EnableEncryption;
-        ReplaceExisting = AppSettings.SplitByBookmark;
-        CheckForUpdates = AppSettings.ReplaceExisting;
+        IncludeImages = AppSettings.IncludeImages;
+        EnableEncryption = AppSettings.EnableEncryption;
+        SplitByBookmark = AppSettings.SplitByBookmark;
+        ReplaceExisting = AppSettings.ReplaceExisting;
+        CheckForUpdates = AppSettings.CheckForUpdates;
         OutputDirectory = AppSettings.OutputFolder;
         PageRangeMode = AppSettings.PageRangeMode;
     }
@@ -952,6 +952,7 @@ internal class AppUtilities
                 copy.AddPage(copy.GetImportedPage(reader, page));
             }
             job.SetPageCount(reader.NumberOfPages);
+            document.Close();
             copied = true;
         }
         catch (Exception)
