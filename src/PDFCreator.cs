@@ -571,21 +571,21 @@ internal class AppSettings
 
     private static int orientationIndex;
 
-    internal static bool ShowTips;
+    internal static bool AllowDegradedPrinting;
 
-    internal static bool EnableLogging;
+    internal static bool AllowPrinting;
 
-    internal static bool ConfirmExit;
+    internal static bool AllowCopy;
 
-    internal static bool PlaySound;
+    internal static bool AllowScreenReaders;
 
-    internal static bool RememberFolder;
+    internal static bool AllowAssembly;
 
-    internal static bool StartMinimized;
+    internal static bool AllowModifyContents;
 
-    internal static bool AllowCancel;
+    internal static bool AllowModifyAnnotations;
 
-    internal static bool ShowPreview;
+    internal static bool AllowFillIn;
 
     internal static bool HasUserPassword;
 

@@ -20,35 +20,35 @@ internal class PdfEncryptor
     private PDFtoTxt.Helper.PdfPermissions GetPermissions()
     {
         PDFtoTxt.Helper.PdfPermissions result = PDFtoTxt.Helper.PdfPermissions.All;
-        if (AppSettings.ShowTips)
+        if (AppSettings.AllowDegradedPrinting)
         {
             result |= PDFtoTxt.Helper.PdfPermissions.AllowDegradedPrinting;
         }
-        if (AppSettings.EnableLogging)
+        if (AppSettings.AllowPrinting)
         {
             result |= PDFtoTxt.Helper.PdfPermissions.AllowPrinting;
         }
-        if (AppSettings.ConfirmExit)
+        if (AppSettings.AllowCopy)
         {
             result |= PDFtoTxt.Helper.PdfPermissions.AllowCopy;
         }
-        if (AppSettings.PlaySound)
+        if (AppSettings.AllowScreenReaders)
         {
             result |= PDFtoTxt.Helper.PdfPermissions.AllowScreenReaders;
         }
-        if (AppSettings.RememberFolder)
+        if (AppSettings.AllowAssembly)
         {
             result |= PDFtoTxt.Helper.PdfPermissions.AllowAssembly;
         }
-        if (AppSettings.StartMinimized)
+        if (AppSettings.AllowModifyContents)
         {
             result |= PDFtoTxt.Helper.PdfPermissions.AllowModifyContents;
         }
-        if (AppSettings.AllowCancel)
+        if (AppSettings.AllowModifyAnnotations)
         {
             result |= PDFtoTxt.Helper.PdfPermissions.AllowModifyAnnotations;
         }
-        if (AppSettings.ShowPreview)
+        if (AppSettings.AllowFillIn)
         {
             result |= PDFtoTxt.Helper.PdfPermissions.AllowFillIn;
         }

@@ -25,7 +25,7 @@ public class ConverterTests : IDisposable
         AppSettings.AutoCopy = false;
         AppSettings.HasUserPassword = false;
         AppSettings.HasOwnerPassword = false;
-        AppSettings.EnableLogging = false;
+        AppSettings.AllowPrinting = false;
     }
 
     public void Dispose()
@@ -130,7 +130,7 @@ public class ConverterTests : IDisposable
         AppSettings.UserPassword = "open";
         AppSettings.HasOwnerPassword = true;
         AppSettings.OwnerPassword = "owner";
-        AppSettings.EnableLogging = true;
+        AppSettings.AllowPrinting = true;
         ConversionJob job = Job(Data("sheetsample.xlsx"), "sheetsample.pdf");
         Run(ConversionFormat.ExcelToPdf, job);
         Assert.Throws<BadPasswordException>(() => new PdfReader(job.OutputPath));
