@@ -197,11 +197,11 @@ namespace PDFtoTxt
             AppSettings.AllowModifyContents = modifyContentsCheck.Checked;
             AppSettings.AllowModifyAnnotations = modifyAnnotationsCheck.Checked;
             AppSettings.AllowFillIn = fillInCheck.Checked;
-            AppSettings.AutoCopy = propertiesCheck.Checked;
-            AppSettings.WatermarkText = titleBox.Text;
-            AppSettings.LastSourceFolder = subjectBox.Text;
-            AppSettings.DefaultPassword = keywordsBox.Text;
-            AppSettings.LastOutputFolder = authorBox.Text;
+            AppSettings.StampDocumentProperties = propertiesCheck.Checked;
+            AppSettings.DocumentTitle = titleBox.Text;
+            AppSettings.DocumentSubject = subjectBox.Text;
+            AppSettings.DocumentKeywords = keywordsBox.Text;
+            AppSettings.DocumentAuthor = authorBox.Text;
         }
 
         private void AddFiles(object sender, EventArgs e)

@@ -311,7 +311,7 @@ internal class CadToPdfConverter : BaseConverter
                 rasterization.UnitType = (Aspose.CAD.ImageOptions.UnitType)2;
                 drawing.Save(job.OutputPath, pdfOptions);
             }
-            if (AppSettings.AutoCopy)
+            if (AppSettings.StampDocumentProperties)
             {
                 PdfUtilities.StampMetadata(job.OutputPath, title);
             }
@@ -357,7 +357,7 @@ internal class WordToPdfConverter : BaseConverter
             PdfEncryptor encryptor = new PdfEncryptor();
             Aspose.Words.Document document = new Aspose.Words.Document(job.InputPath);
             document.Save(job.OutputPath, Aspose.Words.SaveFormat.Pdf);
-            if (AppSettings.AutoCopy)
+            if (AppSettings.StampDocumentProperties)
             {
                 PdfUtilities.StampMetadata(job.OutputPath, title);
             }
@@ -555,15 +555,15 @@ internal class AppSettings
 
     internal static int DefaultDpi;
 
-    internal static bool AutoCopy;
+    internal static bool StampDocumentProperties;
 
-    internal static string WatermarkText;
+    internal static string DocumentTitle;
 
-    internal static string LastSourceFolder;
+    internal static string DocumentSubject;
 
-    internal static string LastOutputFolder;
+    internal static string DocumentAuthor;
 
-    internal static string DefaultPassword;
+    internal static string DocumentKeywords;
 
     private static int pageSizeIndex;
 

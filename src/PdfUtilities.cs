@@ -39,15 +39,15 @@ internal class PdfUtilities
             {
                 INullValueDictionary<string, string> infoDictionary = pdfReader.Info;
                 infoDictionary.Remove("Title");
-                infoDictionary.Add("Title", AppSettings.WatermarkText);
+                infoDictionary.Add("Title", AppSettings.DocumentTitle);
                 infoDictionary.Remove("Subject");
-                infoDictionary.Add("Subject", AppSettings.LastSourceFolder);
+                infoDictionary.Add("Subject", AppSettings.DocumentSubject);
                 infoDictionary.Remove("Keywords");
-                infoDictionary.Add("Keywords", AppSettings.DefaultPassword);
+                infoDictionary.Add("Keywords", AppSettings.DocumentKeywords);
                 infoDictionary.Remove("Creator");
-                infoDictionary.Add("Creator", AppSettings.LastOutputFolder);
+                infoDictionary.Add("Creator", AppSettings.DocumentAuthor);
                 infoDictionary.Remove("Author");
-                infoDictionary.Add("Author", AppSettings.LastOutputFolder);
+                infoDictionary.Add("Author", AppSettings.DocumentAuthor);
                 pdfStamper.MoreInfo = infoDictionary;
                 pdfStamper.Close();
             }

@@ -25,7 +25,7 @@ internal class PresentationConverter : BaseConverter
             PdfEncryptor encryptor = new PdfEncryptor();
             presentation = new Presentation(job.InputPath);
             presentation.Save(job.OutputPath, SaveFormat.Pdf);
-            if (AppSettings.AutoCopy)
+            if (AppSettings.StampDocumentProperties)
             {
                 PdfUtilities.StampMetadata(job.OutputPath, text);
             }

@@ -22,7 +22,7 @@ public class ConverterTests : IDisposable
         ProductSettings.InitializeProduct();
         AppSettings.SetPageSizeIndex(4);
         AppSettings.SetDefaultMargin(10f);
-        AppSettings.AutoCopy = false;
+        AppSettings.StampDocumentProperties = false;
         AppSettings.HasUserPassword = false;
         AppSettings.HasOwnerPassword = false;
         AppSettings.AllowPrinting = false;
@@ -146,11 +146,11 @@ public class ConverterTests : IDisposable
     [Fact]
     public void DocumentPropertiesAreStamped()
     {
-        AppSettings.AutoCopy = true;
-        AppSettings.WatermarkText = "Forte title";
-        AppSettings.LastSourceFolder = "Forte subject";
-        AppSettings.DefaultPassword = "forte, keywords";
-        AppSettings.LastOutputFolder = "Forte author";
+        AppSettings.StampDocumentProperties = true;
+        AppSettings.DocumentTitle = "Forte title";
+        AppSettings.DocumentSubject = "Forte subject";
+        AppSettings.DocumentKeywords = "forte, keywords";
+        AppSettings.DocumentAuthor = "Forte author";
         ConversionJob job = Job(Data("slidesample.pptx"), "slidesample.pdf");
         Run(ConversionFormat.PowerPointToPdf, job);
         using (PdfReader reader = new PdfReader(job.OutputPath))
