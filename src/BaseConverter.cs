@@ -68,7 +68,7 @@ internal abstract class BaseConverter : IDisposable
 
     private int GetWorkerCount(int count)
     {
-        if (this.batch.FileSizes.Count == 1 || count == 1 || this.batch.PageRangeMode == 0 || this.batch.PageRangeMode == 3)
+        if (this.batch.FileSizes.Count == 1 || count == 1 || this.batch.OutputFormatIndex == 0 || this.batch.OutputFormatIndex == 3)
         {
             return 1;
         }
@@ -83,7 +83,7 @@ internal abstract class BaseConverter : IDisposable
             totalSize = Enumerable.Sum(this.batch.FileSizes);
         }
         long availableMemory = PDFTool.MachineHelper.GetAvaliableMemory();
-        if (availableMemory < totalSize + 100L || (this.batch.Format != ConversionFormat.RemoveSecurity && availableMemory < (long)(SizeLimits.TrialDays * count)))
+        if (availableMemory < totalSize + 100L || (this.batch.Format != ConversionFormat.RemoveSecurity && availableMemory < SizeLimits.MemoryPerWorkerMb * count))
         {
             count--;
             if (count > 1)
@@ -114,7 +114,7 @@ internal abstract class BaseConverter : IDisposable
             this.batch.Jobs.TryGetValue(key, out job);
             if (!object.Equals(job, null))
             {
-                System.IO.Directory.CreateDirectory(job.Label);
+                System.IO.Directory.CreateDirectory(job.OutputFolder);
                 this.ConvertFile(job);
             }
         }
@@ -140,7 +140,7 @@ internal abstract class BaseConverter : IDisposable
 
     protected static int ActiveCount = 0;
 
-    protected static int MaxThreads = AppSettings.DefaultDpi;
+    protected static int MaxThreads = AppSettings.WorkerCount;
 
     protected ConversionSettings batch;
 

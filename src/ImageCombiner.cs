@@ -97,7 +97,7 @@ internal class ImageCombiner : BaseConverter
 
     protected override void ConvertFile(ConversionJob job)
     {
-        string path = Path.Combine(job.Label, "CombinedImages-output.pdf");
+        string path = Path.Combine(job.OutputFolder, "CombinedImages-output.pdf");
         global::iTextSharp.text.Document document = new global::iTextSharp.text.Document();
         document.SetMargins(this.GetMargin(), this.GetMargin(), this.GetMargin(), this.GetMargin());
         using (FileStream fileStream = new FileStream(path, FileMode.Create, FileAccess.Write, FileShare.None))

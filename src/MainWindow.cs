@@ -149,7 +149,7 @@ namespace PDFtoTxt
             for (int i = 0; i < files.Count; i++)
             {
                 ConversionJob job = new ConversionJob(Path.GetFileName(files[i]), files[i]);
-                job.Label = outputBox.Text;
+                job.OutputFolder = outputBox.Text;
                 job.OutputPath = Path.Combine(outputBox.Text, AppUtilities.BuildOutputName(files[i], extension));
                 job.KeepSource = AppSettings.KeepOriginalFiles;
                 settings.Jobs.Add(i, job);

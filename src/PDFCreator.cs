@@ -398,7 +398,7 @@ internal class ConversionJob
 
     internal long FileSizeMb;
 
-    internal string Label;
+    internal string OutputFolder;
 
     internal bool IsEncrypted;
 
@@ -472,7 +472,7 @@ internal class ConversionSettings
 
     internal string OutputDirectory;
 
-    internal int PageRangeMode;
+    internal int OutputFormatIndex;
 
     internal string Password;
 
@@ -499,7 +499,7 @@ internal class ConversionSettings
         ReplaceExisting = AppSettings.ReplaceExisting;
         CheckForUpdates = AppSettings.CheckForUpdates;
         OutputDirectory = AppSettings.OutputFolder;
-        PageRangeMode = AppSettings.PageRangeMode;
+        OutputFormatIndex = AppSettings.OutputFormatIndex;
     }
 
     public void Reset()
@@ -537,7 +537,7 @@ internal class AppSettings
 
     internal static string OutputFolder;
 
-    internal static int PageRangeMode;
+    internal static int OutputFormatIndex;
 
     internal static int MaxThreads;
 
@@ -553,7 +553,7 @@ internal class AppSettings
 
     internal static bool IsLimitExceeded;
 
-    internal static int DefaultDpi;
+    internal static int WorkerCount;
 
     internal static bool StampDocumentProperties;
 
@@ -727,7 +727,7 @@ internal class SizeLimits
 {
     internal static readonly int BytesPerMegabyte = 1048576;
 
-    internal static readonly int TrialDays = 180;
+    internal static readonly int MemoryPerWorkerMb = 180;
 }
 
 internal class AppUtilities
@@ -834,7 +834,7 @@ internal class AppUtilities
 
     internal static ConversionSettings ApplyOutputFormat(ConversionSettings settings)
     {
-        switch (settings.PageRangeMode)
+        switch (settings.OutputFormatIndex)
         {
             case 0:
                 settings.Format = ConversionFormat.Pdf;

@@ -58,7 +58,7 @@ public class ConverterTests : IDisposable
         AppSettings.SetFileList(new List<string> { first, MakeImage(folder, "second.jpg", 300, 100, ImageFormat.Jpeg) });
         ConversionJob job = Job(first, "unused.pdf");
         Run(ConversionFormat.CombineImages, job);
-        using (PdfReader reader = new PdfReader(Path.Combine(job.Label, "CombinedImages-output.pdf")))
+        using (PdfReader reader = new PdfReader(Path.Combine(job.OutputFolder, "CombinedImages-output.pdf")))
         {
             Assert.Equal(2, reader.NumberOfPages);
             Assert.True(reader.GetPageSizeWithRotation(1).Height > reader.GetPageSizeWithRotation(1).Width);
@@ -249,8 +249,8 @@ public class ConverterTests : IDisposable
     private ConversionJob Job(string inputPath, string outputName)
     {
         ConversionJob job = new ConversionJob(Path.GetFileName(inputPath), inputPath);
-        job.Label = Path.Combine(folder, "out");
-        job.OutputPath = Path.Combine(job.Label, outputName);
+        job.OutputFolder = Path.Combine(folder, "out");
+        job.OutputPath = Path.Combine(job.OutputFolder, outputName);
         return job;
     }
 }
