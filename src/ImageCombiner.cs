@@ -98,21 +98,21 @@ internal class ImageCombiner : BaseConverter
     protected override void ConvertFile(ConversionJob job)
     {
         string path = Path.Combine(job.OutputFolder, "CombinedImages-output.pdf");
-        global::iTextSharp.text.Document document = new global::iTextSharp.text.Document();
+        Document document = new Document();
         document.SetMargins(this.GetMargin(), this.GetMargin(), this.GetMargin(), this.GetMargin());
         using (FileStream fileStream = new FileStream(path, FileMode.Create, FileAccess.Write, FileShare.None))
         {
             PdfWriter.GetInstance(document, fileStream);
             document.Open();
-            foreach (string text in AppSettings.GetFileList())
+            foreach (string imagePath in AppSettings.GetFileList())
             {
-                using (FileStream imageStream = new FileStream(text, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
+                using (FileStream imageStream = new FileStream(imagePath, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
                 {
-                    global::iTextSharp.text.Image instance = global::iTextSharp.text.Image.GetInstance(imageStream);
+                    Image image = Image.GetInstance(imageStream);
                     switch (this.GetOrientation())
                     {
                         case PDFtoTxt.Orientation.Auto:
-                            document.SetPageSize((instance.Width > instance.Height) ? this.GetPageSize().Rotate() : this.GetPageSize());
+                            document.SetPageSize((image.Width > image.Height) ? this.GetPageSize().Rotate() : this.GetPageSize());
                             break;
                         case PDFtoTxt.Orientation.Portrait:
                             document.SetPageSize(this.GetPageSize());
@@ -124,22 +124,22 @@ internal class ImageCombiner : BaseConverter
                             throw new ArgumentOutOfRangeException();
                     }
                     document.NewPage();
-                    instance.ScaleToFit(document.PageSize.Width - (document.RightMargin + document.LeftMargin + 1f), document.PageSize.Height - (document.BottomMargin + document.TopMargin + 1f));
-                    instance.Alignment = 1;
+                    image.ScaleToFit(document.PageSize.Width - (document.RightMargin + document.LeftMargin + 1f), document.PageSize.Height - (document.BottomMargin + document.TopMargin + 1f));
+                    image.Alignment = Element.ALIGN_CENTER;
                     PdfPTable pdfPTable = new PdfPTable(1)
                     {
                         WidthPercentage = 100f
                     };
                     PdfPCell pdfPCell = new PdfPCell
                     {
-                        VerticalAlignment = 5,
+                        VerticalAlignment = Element.ALIGN_MIDDLE,
                         MinimumHeight = document.PageSize.Height - (document.BottomMargin + document.TopMargin),
-                        Border = 0,
+                        Border = Rectangle.NO_BORDER,
                         BorderWidth = 0f,
                         Padding = 0f,
                         Indent = 0f
                     };
-                    pdfPCell.AddElement(instance);
+                    pdfPCell.AddElement(image);
                     pdfPTable.AddCell(pdfPCell);
                     document.Add(pdfPTable);
                 }

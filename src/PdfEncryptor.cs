@@ -71,7 +71,7 @@ internal class PdfEncryptor
                 MessageBox.Show("Failed. This PDF has been locked");
                 return false;
             }
-            this.document = new global::iTextSharp.text.Document(this.reader.GetPageSize(1));
+            this.document = new Document(this.reader.GetPageSize(1));
             this.fileStream = new FileStream(tempFileName, FileMode.OpenOrCreate);
             this.pdfCopy = new PdfCopy(this.document, this.fileStream);
             this.pdfCopy.Open();
@@ -118,7 +118,7 @@ internal class PdfEncryptor
 
     private PdfCopy pdfCopy;
 
-    private global::iTextSharp.text.Document document;
+    private Document document;
 
     private FileStream fileStream;
 

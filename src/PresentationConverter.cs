@@ -19,7 +19,7 @@ internal class PresentationConverter : BaseConverter
     protected override void ConvertFile(ConversionJob job)
     {
         Presentation presentation = null;
-        string text = Path.GetFileNameWithoutExtension(job.InputPath) + ".pdf";
+        string title = Path.GetFileNameWithoutExtension(job.InputPath) + ".pdf";
         try
         {
             PdfEncryptor encryptor = new PdfEncryptor();
@@ -27,7 +27,7 @@ internal class PresentationConverter : BaseConverter
             presentation.Save(job.OutputPath, SaveFormat.Pdf);
             if (AppSettings.StampDocumentProperties)
             {
-                PdfUtilities.StampMetadata(job.OutputPath, text);
+                PdfUtilities.StampMetadata(job.OutputPath, title);
             }
             if (AppSettings.HasOwnerPassword || AppSettings.HasUserPassword) // SECURITY ON
             {

@@ -16,10 +16,10 @@ internal class WordConverter : BaseConverter
 
     protected override void ConvertFile(ConversionJob job)
     {
-        global::Aspose.Words.Document document = null;
+        Aspose.Words.Document document = null;
         try
         {
-            document = new global::Aspose.Words.Document(job.InputPath);
+            document = new Aspose.Words.Document(job.InputPath);
             document.Save(job.OutputPath);
             job.Status = ItemStatus.Completed;
             Interlocked.Increment(ref batch.CompletedCount);
