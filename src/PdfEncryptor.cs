@@ -13,8 +13,7 @@ internal class PdfEncryptor
             MessageBox.Show("Please input password.", "Warn", MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
             return;
         }
-        PDFtoTxt.Helper.PdfPermissions pdfPermissions = this.GetPermissions();
-        this.EncryptFile(userPassword, ownerPassword, inputPath, outputPath, (int)pdfPermissions);
+        this.EncryptFile(userPassword, ownerPassword, inputPath, outputPath, (int)this.GetPermissions());
     }
 
     private PDFtoTxt.Helper.PdfPermissions GetPermissions()
